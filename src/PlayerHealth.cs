@@ -1,0 +1,33 @@
+using Mirror;
+using UnityEngine;
+
+public class PlayerHealth : NetworkBehaviour
+{
+    [SyncVar, SerializeField] int HP = 200;
+
+    public int Player_HP
+    {
+        get
+        {
+            return HP;
+        }
+
+        set
+        {
+            SET(value);
+        }
+    }
+
+    [Command(requiresAuthority = false)]
+    public void SET(int newHP)
+    {
+        HP = newHP;
+    }
+
+    [Command(requiresAuthority=false)]
+    public void DAMAGE(int dmg)
+    {
+        HP = HP - dmg;
+    }
+
+}
