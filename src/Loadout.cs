@@ -72,10 +72,10 @@ public class Loadout : NetworkBehaviour
         {
             while (loadout[Weapon.equipped].cooldown > 0f)
             {
+                await Task.Delay(100);
+                    
                 if (funcId != bufferNum)
                     return;
-                    
-                await Task.Delay(100);
             }            
         }
 
