@@ -116,7 +116,7 @@ public static class Scenes
     // The engine spawns a rocket as it spawns any prefab.
     public static Rocket Launch(Vector3 at, float pitch)
     {
-        GameObject r = UnityEngine.Object.Instantiate(rocket, at, Quaternion.Euler(pitch, 0, 0));
+        GameObject r = UnityEngine.Object.Instantiate(rocket, at, Quaternion.Euler(new Vector3(pitch, 0, 0)));
         NetworkServer.Spawn(r);
         return r.GetComponent<Rocket>();
     }

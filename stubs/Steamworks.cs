@@ -25,7 +25,7 @@ public class Callback<T>
     }
 }
 
-public static class SteamUser { public static CSteamID GetSteamID() => new CSteamID(Steam.user); }
+public static class SteamUser { public static CSteamID GetSteamID() => new(Steam.user); }
 public static class SteamFriends { public static string GetFriendPersonaName(CSteamID id) => Steam.names[id.m_SteamID]; }
 
 public static class SteamMatchmaking
@@ -80,8 +80,9 @@ public static class Steam
     public static void Join(CSteamID lobby, ulong id, string name)
     {
         names[id] = name;
-        if (!lobbies[lobby].members.Contains(new CSteamID(id)))
-            lobbies[lobby].members.Add(new CSteamID(id));
+        List<CSteamID> members = lobbies[lobby].members;
+        if (!members.Contains(new(id)))
+            members.Add(new(id));
     }
 
     // The user accepts a friend's invite to a lobby.

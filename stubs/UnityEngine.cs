@@ -225,7 +225,7 @@ public struct Vector3
     public float x, y, z;
     public Vector3(float x, float y, float z = 0) => (this.x, this.y, this.z) = (x, y, z);
     public static Vector3 up => new(0, 1, 0);
-    public static Vector3 down => new(0, -1, 0);
+    public static Vector3 down => -up;
     public static Vector3 forward => new(0, 0, 1);
     public float this[int i] => i == 0 ? x : i == 1 ? y : z;
     public float magnitude => MathF.Sqrt(Dot(this, this));
@@ -257,8 +257,7 @@ public struct Quaternion
 {
     internal N.Quaternion q;
     public static Quaternion identity => new() { q = N.Quaternion.Identity };
-    public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
-    public static Quaternion Euler(float x, float y, float z) => new() { q = N.Quaternion.CreateFromYawPitchRoll(y * Mathf.Deg2Rad, x * Mathf.Deg2Rad, z * Mathf.Deg2Rad) };
+    public static Quaternion Euler(Vector3 e) => new() { q = N.Quaternion.CreateFromYawPitchRoll(e.y * Mathf.Deg2Rad, e.x * Mathf.Deg2Rad, e.z * Mathf.Deg2Rad) };
     public static Quaternion Inverse(Quaternion r) => new() { q = N.Quaternion.Inverse(r.q) };
     public static Quaternion operator *(Quaternion a, Quaternion b) => new() { q = a.q * b.q };
 

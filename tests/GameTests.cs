@@ -15,15 +15,16 @@ public class GameTests
     Transform me, bea;
     PlayerMovement move;
     Chaingun beaGun;
+    Camera beaCam;
 
     void Match()
     {
         Host();
         friend = Friend();
-        NetworkClient.localPlayer.GetComponent<PlayerInfoDisplay>().ChangeReadyState(true);
+        Click(400, 144);
         friend.identity.GetComponent<PlayerInfoDisplay>().ChangeReadyState(true);
         Frame(2);
-        (me, bea, beaGun) = (NetworkClient.localPlayer.transform, friend.identity.transform, friend.identity.GetComponent<Chaingun>());
+        (me, bea, beaGun, beaCam) = (NetworkClient.localPlayer.transform, friend.identity.transform, friend.identity.GetComponent<Chaingun>(), friend.identity.GetComponent<PlayerCamera>().cam);
         move = me.GetComponent<PlayerMovement>();
         Until(() => Loadout.inst == me.GetComponent<Loadout>() && bea.GetComponent<Weapon>() == null && Grounded());
     }
@@ -36,8 +37,8 @@ public class GameTests
     {
         Host();
         Steam.Lobby lobby = Steam.lobbies[SteamLobby.LobbyId];
-        Assert.Equal((ELobbyType.k_ELobbyTypeFriendsOnly, NetworkManagerDM.inst.maxConnections, true, HostId.ToString(), "Ada"),
-            (lobby.type, lobby.maxMembers, NetworkServer.active, lobby.data["HostAddress"], Plate(NetworkClient.localPlayer)));
+        Assert.Equal((ELobbyType.k_ELobbyTypeFriendsOnly, NetworkManagerDM.inst.maxConnections, true, HostId.ToString(), "Ada", "localhost"),
+            (lobby.type, lobby.maxMembers, NetworkServer.active, lobby.data["HostAddress"], Plate(NetworkClient.localPlayer), NetworkManagerDM.inst.networkAddress));
     }
 
     [Fact]
@@ -86,7 +87,7 @@ public class GameTests
     public void EachPlayerGetsAFighterAtTheirSpawnAndOnlyTheHostsKeepsItsScripts()
     {
         Match();
-        Assert.Equal((2, 0f, -10f, spawns[1].position, 180f, true), (PlayerDeath.spawnlocations.Count, me.position.x, me.position.z, bea.position, MathF.Round(bea.localEulerAngles.y), move.hasAuthority));
+        Assert.Equal((2, 0f, -10f, spawns[1].position, 180f, true), (PlayerDeath.spawnlocations.Count, me.position.x, me.position.z, bea.position, MathF.Round(bea.localEulerAngles.y), move.hasAuthority && beaCam == null));
         Assert.All(new Component[] { bea.GetComponent<PlayerCamera>(), bea.GetComponent<PlayerMovement>(), bea.GetComponent<Loadout>(), bea.GetComponent<PlayerDeath>() }, Assert.Null);
     }
 
@@ -154,6 +155,7 @@ public class GameTests
         Until(() => Weapon.equipped != 1);
         Assert.Equal("2--+", slots());
         PlayerServerLooky seen = bea.GetComponent<PlayerServerLooky>();
+        seen.WeaponHeld(0);
         seen.WeaponHeld(1);
         Assert.Equal((false, true, false), (seen.weapon1.activeSelf, seen.weapon2.activeSelf, seen.weapon3.activeSelf));
     }
@@ -205,7 +207,7 @@ public class GameTests
         Vector3 seen = look.cam.transform.position;
         Frame();
         axes["Mouse X"] = 0;
-        Assert.True(Vector3.Distance(look.cam.transform.position, me.position) > 8 && Vector3.Distance(seen, look.cam.transform.position) > 0.05f);
+        Assert.True(Math.Abs(Vector3.Distance(look.cam.transform.position, me.position + Vector3.up * 2) - 10) < 0.1f && Vector3.Distance(seen, look.cam.transform.position) > 0.05f);
         Assert.Equal("True 150 False False", state());
         Until(() => !PlayerDeath.dead);
         Assert.Equal("False 200 True True", state());
