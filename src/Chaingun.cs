@@ -47,6 +47,8 @@ public class Chaingun : Weapon
         Vector3 dir = (planePosition + Mathf.Sin(randomRotation * Mathf.Deg2Rad) * up * randomPush
             + Mathf.Cos(randomRotation * Mathf.Deg2Rad) * right * randomPush - PlayerCamera.inst.cam.transform.position).normalized;
 
+        debugRayOrigin.Clear();
+        debugRayEnd.Clear();
         debugRayOrigin.Add(PlayerCamera.inst.cam.transform.position);
         debugRayEnd.Add(PlayerCamera.inst.cam.transform.position + dir * planeDist);
 

@@ -18,7 +18,7 @@ public class PlayerHealth : NetworkBehaviour
         }
     }
 
-    [Command(requiresAuthority = false)]
+    [Command]
     public void SET(int newHP)
     {
         HP = newHP;

@@ -111,6 +111,7 @@ public class PlayerMovement : Mirror.NetworkBehaviour
 
     void HandleCollisions()
     {
+        funnyGizmos.Clear();
 
         float angleIncrease = 360f / numPoints;
 

@@ -30,7 +30,7 @@ public class PlayerSpawn : NetworkBehaviour
         }
     }
 
-    [Command(requiresAuthority = false)]
+    [Server]
     public void ResetPlayers()
     {
         for (int i = 0; i < NetworkManagerDM.Players.Count; i++)

@@ -64,7 +64,7 @@ public class Rocket : NetworkBehaviour
 
             Vector3 direction = localPlayer.transform.position - explosion_position;
 
-            PlayerMovement.inst.velocity += direction.normalized * explosionPush * (direction.magnitude/explosionRange);
+            PlayerMovement.inst.velocity += direction.normalized * explosionPush * (1 - direction.magnitude/explosionRange);
 
         }
 

@@ -13,6 +13,7 @@ public class CommandAttribute : Attribute { public bool requiresAuthority = true
 public class ClientRpcAttribute : Attribute { }
 public class SyncVarAttribute : Attribute { }
 public class ServerCallbackAttribute : Attribute { }
+public class ServerAttribute : Attribute { }
 
 public class NetworkIdentity : MonoBehaviour
 {

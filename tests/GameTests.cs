@@ -189,7 +189,7 @@ public class GameTests
         passing[0].OwnerCollider = passing[1].OwnerCollider = me.GetComponent<Collider>();
         Rocket boom = Launch(me.position + new Vector3(0, 3, -3), 45);
         Until(() => !boom.armed, 10);
-        Assert.Equal((199, true, true, true), (HP(me), move.velocity.z > 1, passing[0].armed, passing[1].armed));
+        Assert.Equal((199, true, true, true), (HP(me), move.velocity.z > 25, passing[0].armed, passing[1].armed));
         Until(() => boom.gameObject == null, 15);
         Assert.True(boom.gameObject == null);
     }
