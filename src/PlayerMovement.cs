@@ -130,16 +130,16 @@ public class PlayerMovement : Mirror.NetworkBehaviour
 
 
 
-        if (Physics.Raycast(transform.position, Vector3.down, out RaycastHit groudHit, transform.localScale.y / 2) ||
-            Physics.Raycast(transform.position + new Vector3(-transform.localScale.x / 2, 0, -transform.localScale.z / 2), Vector3.down, out groudHit, transform.localScale.y / 2) ||
-            Physics.Raycast(transform.position + new Vector3(transform.localScale.x / 2, 0, -transform.localScale.z / 2), Vector3.down, out groudHit, transform.localScale.y / 2) ||
-            Physics.Raycast(transform.position + new Vector3(-transform.localScale.x / 2, 0, transform.localScale.z / 2), Vector3.down, out groudHit, transform.localScale.y / 2) ||
-            Physics.Raycast(transform.position + new Vector3(transform.localScale.x / 2, 0, transform.localScale.z / 2), Vector3.down, out groudHit, transform.localScale.y / 2))
+        if (Physics.Raycast(transform.position, Vector3.down, out RaycastHit groundHit, transform.localScale.y / 2) ||
+            Physics.Raycast(transform.position + new Vector3(-transform.localScale.x / 2, 0, -transform.localScale.z / 2), Vector3.down, out groundHit, transform.localScale.y / 2) ||
+            Physics.Raycast(transform.position + new Vector3(transform.localScale.x / 2, 0, -transform.localScale.z / 2), Vector3.down, out groundHit, transform.localScale.y / 2) ||
+            Physics.Raycast(transform.position + new Vector3(-transform.localScale.x / 2, 0, transform.localScale.z / 2), Vector3.down, out groundHit, transform.localScale.y / 2) ||
+            Physics.Raycast(transform.position + new Vector3(transform.localScale.x / 2, 0, transform.localScale.z / 2), Vector3.down, out groundHit, transform.localScale.y / 2))
         {
             grounded = true;
             velocity.y = 0;
             Vector3 newLocation = transform.position;
-            newLocation.y = groudHit.point.y + transform.localScale.y / 2;
+            newLocation.y = groundHit.point.y + transform.localScale.y / 2;
             transform.position = newLocation;
         }
         else
